@@ -114,10 +114,9 @@ namespace QuickSharp
 
 		public bool SaveFile(string path)
 		{
-			FileManager fileManager = new FileManager();
 			// The path and title change only after a successful write, so a failed Save As keeps
 			// the previous path.
-			if (fileManager.WriteFile(path, sciEditor.RawText))
+			if (FileManager.WriteFile(path, sciEditor.RawText))
 			{
 				// Clearing Modified raises ModifiedChanged, which removes the "*" before TabText
 				// is reset to the file name.

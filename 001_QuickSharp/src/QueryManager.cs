@@ -80,9 +80,10 @@ namespace QuickSharp
                     }
                     else
                     {
-                        // A single table is bound directly. With several, -1 expands every row so
-                        // all result tables are listed at once.
-                        gridView.Expand(-1);
+                        // A single table is bound directly. With several, the grid's one row is the
+                        // DataSet, and expanding it lists all result tables at once (Mono's grid
+                        // does not take -1 for every row).
+                        gridView.Expand(0);
                     }
                 }
                 return rowsAffected;
