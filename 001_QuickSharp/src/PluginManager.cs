@@ -17,8 +17,7 @@ namespace QuickSharp
 
 		private PluginManager()
 		{
-			string pluginDirectory = Path.Combine(
-				Path.GetDirectoryName(typeof(PluginManager).Assembly.Location), "Plugins");
+			string pluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
 			if (!Directory.Exists(pluginDirectory))
 			{
 				return;
