@@ -110,6 +110,10 @@ namespace QuickSharp
 			set { cursorPositionLabel.Text = value; }
 		}
 
+		/// <summary>
+		/// The tab shown in the document pane. The dock panel's own ActiveDocument follows the
+		/// focus, which it does not track under Mono.
+		/// </summary>
 		public EditorForm ActiveDocument
 		{
 			get { return dockPanel.ActiveDocumentPane == null ? null : dockPanel.ActiveDocumentPane.ActiveContent as EditorForm; }
