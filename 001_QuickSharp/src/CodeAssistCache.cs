@@ -58,7 +58,8 @@ namespace QuickSharp
 							if (!CopyToCache(file, item.CachePath))
 							{
 								// A failed copy leaves this DLL out of the list returned by this
-								// call.
+								// call, and drops its entry so that the next call copies it again.
+								items.Remove(file);
 								item = null;
 							}
 						}
@@ -69,6 +70,7 @@ namespace QuickSharp
 						items.Add(file, item);
 						if (!CopyToCache(file, item.CachePath))
 						{
+							items.Remove(file);
 							item = null;
 						}
 					}

@@ -137,9 +137,8 @@ namespace QuickSharp
 			this.activeDocument = activeDocument;
 			foreach (string regex in regexHistory)
 			{
-				// Inserting at index 0 reverses the incoming order, while RegExHistory reads the
-				// items from top to bottom.
-				regexComboBox.Items.Insert(0, regex);
+				// Added in the incoming order, as RegExHistory reads the items from top to bottom.
+				regexComboBox.Items.Add(regex);
 			}
 		}
 
