@@ -119,11 +119,3 @@ namespace ScintillaNet
 		}
 	}
 }
-
-namespace ScintillaNet.Configuration
-{
-	// FileType.cs imports this namespace; nothing in it is called.
-	internal class Configuration
-	{
-	}
-}

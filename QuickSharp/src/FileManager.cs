@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using WeifenLuo.WinFormsUI.Docking;
 
 namespace QuickSharp
 {

@@ -1,18 +1,4 @@
 using System;
-using System.Windows.Forms;
-using System.Data.SqlClient;
-using Microsoft.Win32;
-using WeifenLuo.WinFormsUI.Docking;
-using ScintillaNet;
-using System.Security.Cryptography;
-using ScintillaNet.Configuration;
-using System.Security.Permissions;
-using System.Runtime.InteropServices.ComTypes;
-using System.Runtime.CompilerServices;
-using System.Runtime.ConstrainedExecution;
-using System.CodeDom.Compiler;
-using Microsoft.CSharp;
-using System.Runtime.Serialization.Formatters.Binary;
 
 namespace QuickSharp {
     public class FileType {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Data;
-using System.Runtime.InteropServices;
 using System.IO;
 using System.Data.Common;
 using System.Text.RegularExpressions;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using QuickSharp;
-using ScintillaNet;
 
 namespace TestPlugin
 {
