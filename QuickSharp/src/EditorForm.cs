@@ -146,8 +146,7 @@ namespace QuickSharp
 		{
 			System.Text.RegularExpressions.Regex regexMain
 				= new System.Text.RegularExpressions.Regex(@"static\s+(int|Int32|void)\s+Main\s*\(");
-			System.Text.RegularExpressions.Match match = regexMain.Match(sciEditor.Text);
-			return match.Success;
+			return regexMain.Match(sciEditor.Text).Success;
 		}
 
 		public string GetRuntimeArgs()
@@ -160,8 +159,7 @@ namespace QuickSharp
 				string text = line.Text.Trim();
 				if (text.StartsWith(optionRunTime))
 				{
-					string runArgs = text.Substring(optionRunTime.Length);
-					return runArgs;
+					return text.Substring(optionRunTime.Length);
 				}
 			}
 			return string.Empty;

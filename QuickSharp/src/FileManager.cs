@@ -72,7 +72,6 @@ namespace QuickSharp
         /// </summary>
         public static byte[] ReadFile(string filePath)
         {
-            FileInfo fi = new FileInfo(filePath);
             FileStream fileStream = null;
             byte[] bytes = null;
             try

@@ -29,8 +29,7 @@ namespace TestPlugin
 		/// Returns a list of plugin names that this plugin is dependant on.
 		/// </summary>
 		public List<string> GetDependencies() {
-			List<string> d = new List<string>();
-			return d;
+			return new List<string>();
 		}
 		
 		/// <summary>
@@ -72,7 +71,7 @@ namespace TestPlugin
 		{
 			mainForm.Refresh();
 			mainForm.Cursor = System.Windows.Forms.Cursors.WaitCursor;
-			mainForm.CreateEditor("Plugins.txt", 0);
+			mainForm.CreateEditor("Plugins.txt", FileType.SyntaxText);
 			StringBuilder sb = new StringBuilder();
 			PluginManager pluginManager = PluginManager.GetInstance();
 			List<Plugin> pluginList = pluginManager.RegisteredPlugins;
