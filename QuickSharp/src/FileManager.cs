@@ -40,13 +40,13 @@ namespace QuickSharp
         /// <param name="rawText"></param>
         public static bool WriteFile(string filePath, byte[] rawText)
         {
-            FileStream fileDataFile = null;
+            FileStream fileStream = null;
             BinaryWriter fileWriter = null;
 
             try
             {
-                fileDataFile = File.Create(filePath);
-                fileWriter = new BinaryWriter(fileDataFile);
+                fileStream = File.Create(filePath);
+                fileWriter = new BinaryWriter(fileStream);
 
                 fileWriter.Write(rawText, 0, rawText.Length - 1);
             }
@@ -61,7 +61,7 @@ namespace QuickSharp
                 // Closing the writer also closes the stream, and the second Close then has no
                 // effect.
                 if (fileWriter != null) fileWriter.Close();
-                if (fileDataFile != null) fileDataFile.Close();
+                if (fileStream != null) fileStream.Close();
             }
 
             return true;
